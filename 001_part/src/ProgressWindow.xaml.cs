@@ -1,0 +1,16 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DCMDump
+{
+    /// <summary>
+    /// ProgressWindow.xaml の相互作用ロジック
+    /// </summary>
+    public partial class ProgressWindow : Window
+    {
+        public ProgressWindow()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace libdcmd;
+
+public enum E_EncodingType
+{
+    EET_ExplicitLength,
+    EET_UndefinedLength
+}

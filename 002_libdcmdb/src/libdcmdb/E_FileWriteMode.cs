@@ -1,0 +1,11 @@
+namespace libdcmd;
+
+
+public enum E_FileWriteMode
+{
+    EWM_fileformat,
+    EWM_dataset,
+    EWM_updateMeta,
+    EWM_createNewMeta,
+    EWM_dontUpdateMeta
+}

@@ -1,0 +1,41 @@
+namespace libdcmd;
+
+
+public enum E_TransferSyntax
+{
+    EXS_Unknown = -1,
+    EXS_LittleEndianImplicit,
+    EXS_BigEndianImplicit,
+    EXS_LittleEndianExplicit,
+    EXS_BigEndianExplicit,
+    EXS_JPEGProcess1TransferSyntax,
+    EXS_JPEGProcess2_4TransferSyntax,
+    EXS_JPEGProcess3_5TransferSyntax,
+    EXS_JPEGProcess6_8TransferSyntax,
+    EXS_JPEGProcess7_9TransferSyntax,
+    EXS_JPEGProcess10_12TransferSyntax,
+    EXS_JPEGProcess11_13TransferSyntax,
+    EXS_JPEGProcess14TransferSyntax,
+    EXS_JPEGProcess15TransferSyntax,
+    EXS_JPEGProcess16_18TransferSyntax,
+    EXS_JPEGProcess17_19TransferSyntax,
+    EXS_JPEGProcess20_22TransferSyntax,
+    EXS_JPEGProcess21_23TransferSyntax,
+    EXS_JPEGProcess24_26TransferSyntax,
+    EXS_JPEGProcess25_27TransferSyntax,
+    EXS_JPEGProcess28TransferSyntax,
+    EXS_JPEGProcess29TransferSyntax,
+    EXS_JPEGProcess14SV1TransferSyntax,
+    EXS_RLELossless,
+    EXS_JPEGLSLossless,
+    EXS_JPEGLSLossy,
+    EXS_DeflatedLittleEndianExplicit,
+    EXS_JPEG2000LosslessOnly,
+    EXS_JPEG2000,
+    EXS_MPEG2MainProfileAtMainLevel,
+    EXS_MPEG2MainProfileAtHighLevel,
+    EXS_JPEG2000MulticomponentLosslessOnly,
+    EXS_JPEG2000Multicomponent,
+    EXS_JPIPReferenced,
+    EXS_JPIPReferencedDeflate
+}

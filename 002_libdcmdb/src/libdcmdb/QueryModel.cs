@@ -1,0 +1,8 @@
+namespace libdcmd;
+
+public enum QueryModel
+{
+    QMPatientRoot,
+    QMStudyRoot,
+    QMPatientStudyOnly,
+}

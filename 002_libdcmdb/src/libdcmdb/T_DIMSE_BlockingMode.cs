@@ -1,0 +1,7 @@
+namespace libdcmd;
+
+public enum T_DIMSE_BlockingMode
+{
+    DIMSE_BLOCKING,
+    DIMSE_NONBLOCKING
+}
