@@ -198,6 +198,11 @@ namespace DicmDump
                 return comment;
             }
         }
+        static DicomItem()
+        {
+            // ISO-8859-x, ISO 2022 and GB18030 for DecodeName
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
+        }
         public DicomItem(DcmElement elem, string[] charSet, int level)
         {
             m_dcmElement = elem;

@@ -55,6 +55,7 @@ namespace DicmDump
 		public MainWindow()
 		{
 			InitializeComponent();
+			libdcmd.Dicom.RegisterCodec();
 
             Title += " Ver:" + AssemblyVersion;
 
@@ -312,7 +313,7 @@ namespace DicmDump
 					format = PixelFormats.Rgb24;
 				}
 			}
-			else if (m_Interpretation == libdcmd.EP_Interpretation.EPI_PALETTE_COLOR)
+			else if (m_Interpretation == libdcmd.EP_Interpretation.EPI_PaletteColor)
 			{
 				m_samplesPerPixels = 3;
 				format = PixelFormats.Rgb24;
@@ -569,7 +570,7 @@ namespace DicmDump
 				SetData(data, (int)m_Width, (int)m_Height);
 			}
 			else 
-            if (m_Interpretation == libdcmd.EP_Interpretation.EPI_PALETTE_COLOR)
+            if (m_Interpretation == libdcmd.EP_Interpretation.EPI_PaletteColor)
 			{
 				byte[] data = new byte[m_Width * m_Height * m_samplesPerPixels];
 				int ret = m_dcmImage.getOutputData(ref data, m_bitStored, (uint)frame, (int)m_planarConfig);
@@ -821,7 +822,7 @@ namespace DicmDump
 		/// <param name="e"></param>
 		private void buttonHomepage_Click(object sender, RoutedEventArgs e)
 		{
-			System.Diagnostics.Process.Start("http://www.tools-vendor.example/");
+			System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("http://www.tools-vendor.example/") { UseShellExecute = true });
 		}
 
 		private void listView1_TargetUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)

@@ -21,7 +21,7 @@ namespace libdcmd
         
         #region Methods
 
-        public DcmMetaInfo(bool alloc = true):base(alloc)
+        public DcmMetaInfo(bool alloc = true):base(false)
         {
             if (alloc)
             {
@@ -34,6 +34,7 @@ namespace libdcmd
             if (Allocated)
             {
                 dcmMetaInfo_Destructor(this);
+                Allocated = false;
             }
         }
 

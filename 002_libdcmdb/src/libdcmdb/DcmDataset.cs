@@ -36,7 +36,7 @@ public class DcmDataset : DcmItem
     #endregion
 
 
-    public DcmDataset(bool alloc = true) : base(alloc)
+    public DcmDataset(bool alloc = true) : base(false)
     {
         if (alloc)
         {
@@ -50,6 +50,7 @@ public class DcmDataset : DcmItem
         if (Allocated)
         {
             dcmDataset_Destructor(this);
+            Allocated = false;
         }
     }
 

@@ -49,6 +49,7 @@ namespace libdcmd
             if (Allocated)
             {
                 dcmPixelItem_Destructor(this);
+                Allocated = false;
             }
         }
     }
