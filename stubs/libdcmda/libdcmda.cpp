@@ -433,7 +433,8 @@ DCMDA_API DcmDataset* dcmFINDResponse_getDcmDataset(QRResponse* response) { retu
 
 DCMDA_API DicomImage* dcmDicomImage(DcmObject* obj, int xfer, Uint32 flags, Uint32 fstart, Uint32 fcount)
 {
-    return new DicomImage(obj, dcmdaToXfer(xfer), OFstatic_cast(unsigned long, flags), OFstatic_cast(unsigned long, fstart),
+    // partial access decodes frame by frame and leaves the caller's pixel data as it is
+    return new DicomImage(obj, dcmdaToXfer(xfer), OFstatic_cast(unsigned long, flags | CIF_UsePartialAccessToPixelData), OFstatic_cast(unsigned long, fstart),
         OFstatic_cast(unsigned long, fcount));
 }
 
