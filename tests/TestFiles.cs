@@ -38,7 +38,7 @@ static class TestFiles
         string dir = NewFolder();
         string text = Path.Combine(dir, "file.dump"), file = Path.Combine(dir, "file.dcm");
         File.WriteAllBytes(text, Encoding.Latin1.GetBytes(dump));
-        Run("dump2dcm", "+te \"" + text + "\" \"" + file + "\"");
+        Run("dump2dcm", "+te -e \"" + text + "\" \"" + file + "\"");
         return file;
     }
 
