@@ -64,16 +64,19 @@ public class QueryRetrieveServer : IDisposable
         return DicomSCU.EchoSCU(ref p, new[] { "1.2.840.10008.1.2" });
     }
 
+    public bool Store(string[] files, IntPtr dataset)
+    {
+        dcmCStoreParam p = new dcmCStoreParam();
+        p.init();
+        p.opt_port = Port;
+        p.opt_peerTitle = "QRSCP";
+        p.opt_dataset = dataset;
+        return DicomSCU.StoreSCU(ref p, files);
+    }
+
     public bool Store()
     {
-        if (!m_stored)
-        {
-            dcmCStoreParam p = new dcmCStoreParam();
-            p.init();
-            p.opt_port = Port;
-            p.opt_peerTitle = "QRSCP";
-            m_stored = DicomSCU.StoreSCU(ref p, Files);
-        }
+        m_stored = m_stored || Store(Files, IntPtr.Zero);
         return m_stored;
     }
 
@@ -121,12 +124,7 @@ public class NetworkTests : IClassFixture<QueryRetrieveServer>
     {
         Assert.True(m_server.Store(), Dicom.GetStatusText());
         DcmFileFormat file = TestFiles.Image("MONOCHROME2", 2, 2, 1, 8, new byte[] { 9, 9, 9, 9 }, "PID1", QueryRetrieveServer.StudyOne + ".9");
-        dcmCStoreParam p = new dcmCStoreParam();
-        p.init();
-        p.opt_port = m_server.Port;
-        p.opt_peerTitle = "QRSCP";
-        p.opt_dataset = file.getDataset();
-        Assert.True(DicomSCU.StoreSCU(ref p, null), Dicom.GetStatusText());
+        Assert.True(m_server.Store(null, file.getDataset()), Dicom.GetStatusText());
         Assert.Equal(3, Directory.GetFiles(Path.Combine(m_server.Folder, "QRSCP"), "SC*").Length);
         GC.KeepAlive(file);
     }

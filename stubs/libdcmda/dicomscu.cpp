@@ -204,6 +204,17 @@ struct Association
     }
 };
 
+// the fields every C-STORE, C-FIND and C-MOVE request sets alike
+template <class Request>
+static void initRequest(Request& req, T_ASC_Association* assoc, const char* sopClass)
+{
+    memset(&req, 0, sizeof(req));
+    req.MessageID = assoc->nextMsgID++;
+    OFStandard::strlcpy(req.AffectedSOPClassUID, sopClass, sizeof(req.AffectedSOPClassUID));
+    req.DataSetType = DIMSE_DATASET_PRESENT;
+    req.Priority = DIMSE_PRIORITY_MEDIUM;
+}
+
 static const OFCondition s_noTLS = makeOFCondition(OFM_dcmnet, 1001, OF_error, "Secure connections (TLS) are not supported by this build");
 
 // ---- C-ECHO ----
@@ -348,14 +359,10 @@ DCMDA_API bool dcmCStoreSCU(dcmCStoreParam* p, const char** storeFiles)
             T_DIMSE_C_StoreRSP rsp;
             DcmDataset* detail = NULL;
             OFString instance;
-            memset(&req, 0, sizeof(req));
             memset(&rsp, 0, sizeof(rsp));
             dataset->findAndGetOFString(DCM_SOPInstanceUID, instance);
-            req.MessageID = a.assoc->nextMsgID++;
-            OFStandard::strlcpy(req.AffectedSOPClassUID, sopClasses[i].c_str(), sizeof(req.AffectedSOPClassUID));
+            initRequest(req, a.assoc, sopClasses[i].c_str());
             OFStandard::strlcpy(req.AffectedSOPInstanceUID, instance.c_str(), sizeof(req.AffectedSOPInstanceUID));
-            req.DataSetType = DIMSE_DATASET_PRESENT;
-            req.Priority = DIMSE_PRIORITY_MEDIUM;
             T_ASC_PresentationContextID presID = ASC_findAcceptedPresentationContextID(a.assoc, sopClasses[i].c_str(), xfers[i].c_str());
             if (presID == 0)
             {
@@ -378,7 +385,8 @@ DCMDA_API bool dcmCStoreSCU(dcmCStoreParam* p, const char** storeFiles)
 // the matches of the last FindSCU, NULL-terminated, kept until the next one
 static std::vector<QRResponse*> s_found;
 
-struct FindContext
+// where a C-FIND or C-MOVE sends its C-CANCEL after opt_cancelAfterNResponses responses
+struct CancelContext
 {
     T_ASC_Association* assoc;
     T_ASC_PresentationContextID presID;
@@ -387,7 +395,7 @@ struct FindContext
 
 static void findCallback(void* data, T_DIMSE_C_FindRQ* req, int count, T_DIMSE_C_FindRSP* rsp, DcmDataset* identifiers)
 {
-    FindContext* c = OFstatic_cast(FindContext*, data);
+    CancelContext* c = OFstatic_cast(CancelContext*, data);
     if (identifiers != NULL)
     {
         QRResponse* response = new QRResponse();
@@ -420,13 +428,9 @@ DCMDA_API bool dcmCFindSCU(dcmCFindParam* p, const char** xferSyntaxes)
         T_DIMSE_C_FindRSP rsp;
         DcmDataset* detail = NULL;
         int count = 0;
-        memset(&req, 0, sizeof(req));
         memset(&rsp, 0, sizeof(rsp));
-        FindContext context = { a.assoc, ASC_findAcceptedPresentationContextID(a.assoc, abstractSyntax), p->opt_cancelAfterNResponses };
-        req.MessageID = a.assoc->nextMsgID++;
-        OFStandard::strlcpy(req.AffectedSOPClassUID, abstractSyntax, sizeof(req.AffectedSOPClassUID));
-        req.DataSetType = DIMSE_DATASET_PRESENT;
-        req.Priority = DIMSE_PRIORITY_MEDIUM;
+        CancelContext context = { a.assoc, ASC_findAcceptedPresentationContextID(a.assoc, abstractSyntax), p->opt_cancelAfterNResponses };
+        initRequest(req, a.assoc, abstractSyntax);
         cond = DIMSE_findUser(a.assoc, context.presID, &req, keys, count, findCallback, &context,
             DIMSE_BLOCKING, p->opt_dimse_timeout, &rsp, &detail);
         delete detail;
@@ -440,16 +444,9 @@ DCMDA_API bool dcmCFindSCU(dcmCFindParam* p, const char** xferSyntaxes)
 
 // ---- C-MOVE, with the C-STORE sub-operations received on opt_retrievePort ----
 
-struct MoveContext
-{
-    T_ASC_Association* assoc;
-    T_ASC_PresentationContextID presID;
-    int cancelAfter;
-};
-
 static void moveCallback(void* data, T_DIMSE_C_MoveRQ* req, int count, T_DIMSE_C_MoveRSP* /* rsp */)
 {
-    MoveContext* c = OFstatic_cast(MoveContext*, data);
+    CancelContext* c = OFstatic_cast(CancelContext*, data);
     if (count == c->cancelAfter) DIMSE_sendCancelRequest(c->assoc, c->presID, req->MessageID);
 }
 
@@ -555,14 +552,10 @@ DCMDA_API bool dcmCMoveSCU(dcmCMoveParam* p)
         T_DIMSE_C_MoveRSP rsp;
         DcmDataset* detail = NULL;
         DcmDataset* responseIdentifiers = NULL;
-        memset(&req, 0, sizeof(req));
         memset(&rsp, 0, sizeof(rsp));
-        MoveContext context = { a.assoc, ASC_findAcceptedPresentationContextID(a.assoc, model), p->opt_cancelAfterNResponses };
-        req.MessageID = a.assoc->nextMsgID++;
-        OFStandard::strlcpy(req.AffectedSOPClassUID, model, sizeof(req.AffectedSOPClassUID));
+        CancelContext context = { a.assoc, ASC_findAcceptedPresentationContextID(a.assoc, model), p->opt_cancelAfterNResponses };
+        initRequest(req, a.assoc, model);
         OFStandard::strlcpy(req.MoveDestination, p->opt_moveDestination ? p->opt_moveDestination : p->opt_ourTitle, sizeof(req.MoveDestination));
-        req.DataSetType = DIMSE_DATASET_PRESENT;
-        req.Priority = DIMSE_PRIORITY_MEDIUM;
         cond = DIMSE_moveUser(a.assoc, context.presID, &req, identifier, moveCallback, &context,
             OFstatic_cast(T_DIMSE_BlockingMode, p->opt_blockMode), p->opt_dimse_timeout,
             p->opt_retrievePort > 0 ? a.net : NULL, subOperationCallback, p, &rsp, &detail, &responseIdentifiers,
