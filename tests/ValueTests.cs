@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using libdcmd;
 using Xunit;
@@ -18,6 +19,8 @@ public class ValueTests
     static readonly DcmTagKey SliceThickness = new DcmTagKey(0x0018, 0x0050);        // DS
     static readonly DcmTagKey EncapsulatedDocument = new DcmTagKey(0x0042, 0x0011);  // OB
     static readonly DcmTagKey RedPaletteData = new DcmTagKey(0x0028, 0x1201);        // OW
+    static readonly DcmTagKey ImageComments = new DcmTagKey(0x0020, 0x4000);         // LT
+    static readonly string LongComment = new string('x', 300);
 
     static DcmFileFormat BuildFile()
     {
@@ -27,6 +30,7 @@ public class ValueTests
         Assert.True(ds.putAndInsertString(new DcmTagKey(0x0008, 0x0018), "1.2.3.4.5.6"));
         Assert.True(ds.putAndInsertString(PatientName, "Doe^Jane"));
         Assert.True(ds.putAndInsertString(SliceThickness, "1.25\\2.5"));
+        Assert.True(ds.putAndInsertString(ImageComments, LongComment));
         Assert.True(ds.putAndInsertUint16(Rows, 480));
         Assert.True(ds.putAndInsertUint16Array(AcquisitionMatrix, new ushort[] { 0, 256, 65535, 0 }, 4));
         Assert.True(ds.putAndInsertSint16(TagAngleSecondAxis, -45));
@@ -47,7 +51,17 @@ public class ValueTests
     {
         Assert.Equal("Doe^Jane", ds.findAndGetString(PatientName));
         Assert.Equal(new[] { "1.25", "2.5" }, ds.findAndGetStringArray(SliceThickness));
-        Assert.Equal(new[] { 1.25, 2.5 }, ds.findAndGetFloat64Array(SliceThickness));
+        Assert.Equal(LongComment, ds.findAndGetString(ImageComments));
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Assert.Equal(new[] { 1.25, 2.5 }, ds.findAndGetFloat64Array(SliceThickness));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
         ushort us = 0;
         Assert.True(ds.findAndGetUint16(Rows, ref us));
         Assert.Equal(480, us);
@@ -87,6 +101,9 @@ public class ValueTests
         ob.SetPtr(ds.findAndGetElement(RedPaletteData));
         Assert.True(ob.getUint16Array(ref words));
         Assert.Equal(new ushort[] { 0x5025, 0x4644 }, words);
+        byte[] bytes = new byte[4];
+        Assert.True(ob.getPartialValue(bytes, 0, 4, E_ByteOrder.EBO_BigEndian));
+        Assert.Equal(new byte[] { 0x50, 0x25, 0x46, 0x44 }, bytes);
     }
 
     [Fact]
@@ -142,6 +159,8 @@ public class ValueTests
         var e = Assert.Throws<ApplicationException>(() => ds.findAndGetString(Rows));
         Assert.Equal("Tag not found", e.Message);
         Assert.Throws<ApplicationException>(() => ds.findAndGetElement(Rows));
+        Assert.False(Rows == null);
+        Assert.True(null != Rows);
         // a value of the wrong kind
         Assert.False(ds.putAndInsertUint16(PatientName, 1));
         Assert.Throws<ApplicationException>(() => ds.findAndGetElement(PatientName).getUint16());
@@ -157,6 +176,7 @@ public class ValueTests
         new DcmOffsetList();
         new DJ_RPLossy(75);
         new FINDResponse();
+        new DicomImage(TestFiles.Image("MONOCHROME2", 2, 2, 1, 8, new byte[4]).getDataset(), E_TransferSyntax.EXS_LittleEndianExplicit).Dispose();
         new DcmFileFormat().getDataset().putAndInsertString(PatientName, "Drop^Me");
     }
 

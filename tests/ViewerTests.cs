@@ -99,5 +99,9 @@ public class ViewerTests
         DicomItem name = Rows(file).First(r => r.Description == "PatientName");
         Assert.Equal("Yamada^Tarou=山田^太郎", name.Value);
         GC.KeepAlive(file);
+        // ISO 2022 IR 138 is Hebrew, not ISO 2022 IR 13 (Japanese); the Latin-1 dump writes the ISO-8859-8 bytes
+        file = TestFiles.Load(TestFiles.FromDump("(0008,0005) CS [ISO 2022 IR 138]\n(0010,0010) PN [Levi=\u00EC\u00E5\u00E9]\n"));
+        Assert.Equal("Levi=לוי", Rows(file).First(r => r.Description == "PatientName").Value);
+        GC.KeepAlive(file);
     }
 }

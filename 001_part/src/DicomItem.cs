@@ -255,11 +255,11 @@ namespace DicmDump
                         {
                             encoding = Encoding.GetEncoding("ISO-8859-7");
                         }
-                        if (charSet.ToUpper().Contains("ISO_IR 138"))
+                        if (charSet.ToUpper().Contains("IR 138"))
                         {
                             encoding = Encoding.GetEncoding("ISO-8859-8");
                         }
-                        if (charSet.ToUpper().Contains("ISO 2022 IR 13") || charSet.ToUpper().Contains("ISO 2022 IR 87"))
+                        if (charSet.ToUpper().Trim() == "ISO 2022 IR 13" || charSet.ToUpper().Contains("ISO 2022 IR 87"))
                         {
                             encoding = Encoding.GetEncoding("iso-2022-jp");
                         }

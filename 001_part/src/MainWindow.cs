@@ -216,6 +216,8 @@ namespace DicmDump
 				textDump.Text = "";
 			}
 
+			if (m_dcmImage != null)
+				m_dcmImage.Dispose();
 			m_dcmImage = null;
 			m_dcmFile = null;
 			// ファイルロード用にメモリ解放しておく
@@ -246,6 +248,7 @@ namespace DicmDump
 				metaInfo = m_dcmFile.getMetaInfo();
 				dataset = m_dcmFile.getDataset();
 
+				m_charSet = null;
 				if (dataset.tagExists(libdcmd.DcmTagKey.DCM_SpecificCharacterSet, false))
 				{
 					m_charSet = dataset.findAndGetStringArray(libdcmd.DcmTagKey.DCM_SpecificCharacterSet, false);
@@ -560,7 +563,7 @@ namespace DicmDump
             if (m_Interpretation == libdcmd.EP_Interpretation.EPI_RGB)
 			{
 				byte[] data = new byte[m_Width * m_Height * m_samplesPerPixels];
-				int ret = m_dcmImage.getOutputData(ref data, m_bitStored, (uint)frame, (int)m_planarConfig);
+				int ret = m_dcmImage.getOutputData(ref data, m_bitStored, (uint)frame, 0);
 				if (ret == 0)
 				{
 					MessageBox.Show("画像データの取得に失敗。(" + libdcmd.Dicom.GetStatusText() + ")");
@@ -573,7 +576,7 @@ namespace DicmDump
             if (m_Interpretation == libdcmd.EP_Interpretation.EPI_PaletteColor)
 			{
 				byte[] data = new byte[m_Width * m_Height * m_samplesPerPixels];
-				int ret = m_dcmImage.getOutputData(ref data, m_bitStored, (uint)frame, (int)m_planarConfig);
+				int ret = m_dcmImage.getOutputData(ref data, m_bitStored, (uint)frame, 0);
 				if (ret == 0)
 				{
 					MessageBox.Show("画像データの取得に失敗。(" + libdcmd.Dicom.GetStatusText() + ")");
@@ -589,7 +592,7 @@ namespace DicmDump
             if (m_Interpretation == libdcmd.EP_Interpretation.EPI_YBR_Full)
 			{
 				byte[] data = new byte[m_Width * m_Height * m_samplesPerPixels];
-				int ret = m_dcmImage.getOutputData(ref data, m_bitStored, (uint)frame, (int)m_planarConfig);
+				int ret = m_dcmImage.getOutputData(ref data, m_bitStored, (uint)frame, 0);
 				if (ret == 0)
 				{
 					MessageBox.Show("画像データの取得に失敗。(" + libdcmd.Dicom.GetStatusText() + ")");

@@ -39,7 +39,7 @@ namespace libdcmd
 
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
         [return: MarshalAs(UnmanagedType.I1)]
-        private static extern bool dcmItem_findAndGetString(IntPtr item, UInt16 g, UInt16 e, StringBuilder value, bool searchIntoSub);
+        private static extern bool dcmItem_findAndGetString(IntPtr item, UInt16 g, UInt16 e, ref IntPtr value, bool searchIntoSub);
 
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
         [return: MarshalAs(UnmanagedType.I1)]
@@ -223,14 +223,14 @@ namespace libdcmd
         /// <returns>the string value; throws if it is not found</returns>
         public string findAndGetString(DcmTagKey key, bool searchIntoSub = false)
         {
-            StringBuilder value = new StringBuilder(256);
+            IntPtr value = IntPtr.Zero;
 
-            bool success = dcmItem_findAndGetString(this, key.getGroup(), key.getElement(), value, searchIntoSub);
+            bool success = dcmItem_findAndGetString(this, key.getGroup(), key.getElement(), ref value, searchIntoSub);
             if (!success)
             {
                 throw new ApplicationException(Dicom.GetStatusText());
             }
-            return value.ToString();
+            return Marshal.PtrToStringAnsi(value);
         }
 
         public string[] findAndGetStringArray(DcmTagKey key, bool searchIntoSub = false)
@@ -505,7 +505,7 @@ namespace libdcmd
             double[] ret = new double[strings.Length];
             for (int i = 0; i < strings.Length; i++)
             {
-                ret[i] = double.Parse(strings[i]);
+                ret[i] = double.Parse(strings[i], System.Globalization.CultureInfo.InvariantCulture);
             }
             return ret;
         }

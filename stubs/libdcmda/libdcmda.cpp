@@ -83,11 +83,10 @@ int dcmdaFromXfer(E_TransferSyntax xfer)
 }
 
 // copies a string into a caller's buffer (StringBuilder)
-static OFBool copyOut(char* buffer, const char* value, size_t max = 0)
+static OFBool copyOut(char* buffer, const char* value)
 {
     if (value == NULL) value = "";
     size_t len = strlen(value);
-    if (max > 0 && len > max) len = max;
     memcpy(buffer, value, len);
     buffer[len] = '\0';
     return OFTrue;
@@ -100,7 +99,7 @@ static OFBool copyOut(char* buffer, const char* value, size_t max = 0)
 // ---- Dicom ----
 
 DCMDA_API int dcmGetStatus() { return g_status.status(); }
-DCMDA_API char* dcmGetText() { return strdup(g_status.text()); }
+DCMDA_API const char* dcmGetText() { return g_status.text(); }
 
 DCMDA_API void dcmSetLogLevel(int level)
 {
@@ -281,10 +280,13 @@ DCMDA_API bool dcmItem_findAndGetElement(void* item, Uint16 g, Uint16 e, DcmElem
     return dcmdaSetStatus(ITEM(item)->findAndGetElement(DcmTagKey(g, e), *value, searchIntoSub != 0, createCopy != 0));
 }
 
-DCMDA_API bool dcmItem_findAndGetString(void* item, Uint16 g, Uint16 e, char* value, int searchIntoSub)
+// the value stays DCMTK's own storage, read by the caller at once
+DCMDA_API bool dcmItem_findAndGetString(void* item, Uint16 g, Uint16 e, const char** value, int searchIntoSub)
 {
     const char* str = NULL;
-    return dcmdaSetStatus(ITEM(item)->findAndGetString(DcmTagKey(g, e), str, searchIntoSub != 0)) && copyOut(value, str, 255);
+    OFBool ok = dcmdaSetStatus(ITEM(item)->findAndGetString(DcmTagKey(g, e), str, searchIntoSub != 0));
+    *value = str != NULL ? str : "";
+    return ok;
 }
 
 #define ITEM_FIND(name, type) \

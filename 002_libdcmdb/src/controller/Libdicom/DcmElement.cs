@@ -169,8 +169,8 @@ namespace libdcmd
         public bool getPartialValue(byte[] targetBuffer, UInt32 offset, UInt32 numBytes, E_ByteOrder byteOrder)
         {
             IntPtr target = Marshal.AllocCoTaskMem((int)numBytes);
-            bool result = dcmElement_getPartialValue(this, target, offset, numBytes, IntPtr.Zero, E_ByteOrder.EBO_LittleEndian);
-            if (!result) throw new ApplicationException(Dicom.GetStatusText());
+            bool result = dcmElement_getPartialValue(this, target, offset, numBytes, IntPtr.Zero, byteOrder);
+            if (!result) { Marshal.FreeCoTaskMem(target); throw new ApplicationException(Dicom.GetStatusText()); }
             Marshal.Copy(target, targetBuffer, 0, (int)numBytes);
             Marshal.FreeCoTaskMem(target);
             return result;

@@ -43,6 +43,7 @@ namespace libdcmd
 
         public static bool operator ==(DcmTagKey a, DcmTagKey b)
         {
+            if (a is null || b is null) return a is null && b is null;
             return a.getGroup() == b.getGroup() && a.getElement() == b.getElement();
         }
 

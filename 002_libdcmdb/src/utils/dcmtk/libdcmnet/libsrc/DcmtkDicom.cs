@@ -10,7 +10,7 @@ namespace libdcmd
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
         static extern OFStatus dcmGetStatus();
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
-        static extern String dcmGetText();
+        static extern IntPtr dcmGetText();
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
         static extern void dcmSetLogLevel(LogLevel logLevel);
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
@@ -48,7 +48,7 @@ namespace libdcmd
 
         public static String GetStatusText()
         {
-            return dcmGetText();
+            return Marshal.PtrToStringAnsi(dcmGetText());
         }
         public static void SetLogLevel(LogLevel logLevel)
         {

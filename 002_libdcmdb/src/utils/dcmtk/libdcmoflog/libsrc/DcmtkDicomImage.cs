@@ -6,7 +6,7 @@ namespace libdcmd
     /// <summary>
     /// wrapper for DicomImage: renders the pixel data of a DICOM object
     /// </summary>
-    public class DicomImage
+    public class DicomImage : IDisposable
     {
         #region DLL imports
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
@@ -53,6 +53,19 @@ namespace libdcmd
             {
                 dcmDicomImage_Destructor(m_image);
             }
+        }
+
+        /// <summary>
+        /// frees the native image now, not when the finalizer runs
+        /// </summary>
+        public void Dispose()
+        {
+            if (m_alloc)
+            {
+                dcmDicomImage_Destructor(m_image);
+                m_alloc = false;
+            }
+            GC.SuppressFinalize(this);
         }
 
         public EI_Status getStatus()
