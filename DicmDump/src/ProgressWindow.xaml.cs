@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 
-namespace DCMDump
+namespace DicmDump
 {
     /// <summary>
     /// ProgressWindow.xaml の相互作用ロジック
