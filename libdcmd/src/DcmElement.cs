@@ -86,7 +86,6 @@ namespace libdcmd
         public UInt16 getUint16(UInt32 pos = 0)
         {
             UInt16 val = 0;
-            UInt16 g = base.getGTag();
             bool result = dcmElement_getUint16(this, ref val, pos);
             if (!result) throw new ApplicationException(Dicom.GetStatusText());
             return val;
@@ -134,8 +133,7 @@ namespace libdcmd
             UInt16 e = 0;
             bool result = dcmElement_getTagVal(this, ref g, ref e, pos);
             if (!result) throw new ApplicationException(Dicom.GetStatusText());
-            DcmTagKey val = new DcmTagKey(g, e);
-            return val;
+            return new DcmTagKey(g, e);
         }
         public string getOFString(UInt32 maxSize, UInt32 pos = 0)
         {

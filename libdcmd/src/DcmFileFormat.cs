@@ -66,16 +66,13 @@ namespace libdcmd
 
         public DcmMetaInfo getMetaInfo()
         {
-            IntPtr metainfo;
             if(null != m_metainfo)
                 return m_metainfo;
+            IntPtr metainfo = dcmFileFormat_getMetaInfo(this);
+            if (metainfo != IntPtr.Zero)
             {
-                metainfo = dcmFileFormat_getMetaInfo(this);
-                if (metainfo != IntPtr.Zero)
-                {
-                    m_metainfo = new DcmMetaInfo(false);
-                    m_metainfo.SetPtr(metainfo);
-                }
+                m_metainfo = new DcmMetaInfo(false);
+                m_metainfo.SetPtr(metainfo);
             }
 
             return m_metainfo;
@@ -83,16 +80,13 @@ namespace libdcmd
 
         public DcmDataset getDataset()
         {
-            IntPtr dset;
             if(null != m_dset)
                 return m_dset;
+            IntPtr dset = dcmFileFormat_getDataset(this);
+            if(IntPtr.Zero != dset)
             {
-                dset = dcmFileFormat_getDataset(this);
-                if(IntPtr.Zero != dset)
-                {
-                    m_dset = new DcmDataset(false);
-                    m_dset.SetPtr(dset);
-                }
+                m_dset = new DcmDataset(false);
+                m_dset.SetPtr(dset);
             }
             return m_dset;
         }

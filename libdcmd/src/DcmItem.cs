@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 
@@ -249,8 +248,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetUint8(DcmTagKey key, ref byte value, uint pos = 0, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetUint8(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetUint8(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
         }
 
         /// <summary>
@@ -263,8 +261,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetUint8Array(DcmTagKey key, ref IntPtr value, ref uint count, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetUint8Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetUint8Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
         }
 
         /// <summary>
@@ -283,7 +280,7 @@ namespace libdcmd
             bool success = findAndGetUint8Array(key, ref ptr, ref count, searchIntoSub);
             if (success)
             {
-                value = new byte[(int)count];
+                value = new byte[count];
                 Marshal.Copy(ptr, value, 0, (int)count);
             }
             return success;
@@ -299,8 +296,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetUint16(DcmTagKey key, ref ushort value, uint pos = 0, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetUint16(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetUint16(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
         }
 
         /// <summary>
@@ -313,8 +309,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetUint16Array(DcmTagKey key, ref IntPtr value, ref uint count, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetUint16Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetUint16Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
         }
 
         /// <summary>
@@ -333,8 +328,8 @@ namespace libdcmd
             bool success = findAndGetUint16Array(key, ref ptr, ref count, searchIntoSub);
             if (success)
             {
-                value = new ushort[(int)count];
-                Marshal.Copy(ptr, (short[])(object)value.Cast<short>(), 0, (int)count);
+                value = new ushort[count];
+                Marshal.Copy(ptr, (short[])(object)value, 0, (int)count);
             }
             return success;
         }
@@ -349,8 +344,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetSint16(DcmTagKey key, ref short value, uint pos = 0, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetSint16(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetSint16(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
         }
 
         /// <summary>
@@ -363,8 +357,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetSint16Array(DcmTagKey key, ref IntPtr value, ref uint count, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetSint16Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetSint16Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
         }
 
         /// <summary>
@@ -383,7 +376,7 @@ namespace libdcmd
             bool success = findAndGetUint16Array(key, ref ptr, ref count, searchIntoSub);
             if (success)
             {
-                value = new short[(int)count];
+                value = new short[count];
                 Marshal.Copy(ptr, value, 0, (int)count);
             }
             return success;
@@ -399,8 +392,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetUint32(DcmTagKey key, ref uint value, uint pos = 0, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetUint32(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetUint32(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
         }
 
         /// <summary>
@@ -413,8 +405,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetUint32Array(DcmTagKey key, ref IntPtr value, ref uint count, bool searchIntoSub = false)
         {
-            bool bSuccess = dcmItem_findAndGetUint32Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
-            return bSuccess;
+            return dcmItem_findAndGetUint32Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
         }
 
 
@@ -428,8 +419,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetSint32(DcmTagKey key, ref int value, uint pos = 0, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetSint32(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetSint32(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
         }
 
         /// <summary>
@@ -442,8 +432,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetSint32Array(DcmTagKey key, ref IntPtr value, ref uint count, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetSint32Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetSint32Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
         }
 
         /// <summary>
@@ -456,8 +445,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetFloat32(DcmTagKey key, ref float value, uint pos = 0, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetFloat32(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetFloat32(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
         }
         /// <summary>
         /// search for element <tagKey> and gets its Single value<value> 
@@ -469,8 +457,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetFloat32Array(DcmTagKey key, ref IntPtr value, ref uint count, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetFloat32Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetFloat32Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
         }
 
         /// <summary>
@@ -483,8 +470,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetFloat64(DcmTagKey key, ref double value, uint pos = 0, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetFloat64(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetFloat64(this, key.getGroup(), key.getElement(), ref value, pos, searchIntoSub);
         }
 
         public bool findAndGetFloat64Array(DcmTagKey key, ref double[] value, bool searchIntoSub = false)
@@ -494,7 +480,7 @@ namespace libdcmd
             bool success = dcmItem_findAndGetFloat64Array(this, key.getGroup(), key.getElement(), ref ptr, ref count, searchIntoSub);
             if (success && count != 0)
             {
-                value = new double[(int)count];
+                value = new double[count];
                 Marshal.Copy(ptr, value, 0, (int)count);
             }
             return success;
@@ -519,8 +505,7 @@ namespace libdcmd
         /// <returns>true on success</returns>
         public bool findAndGetFloat64Array(DcmTagKey key, ref IntPtr value, ref uint count, bool searchIntoSub = false)
         {
-            bool success = dcmItem_findAndGetFloat64Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
-            return success;
+            return dcmItem_findAndGetFloat64Array(this, key.getGroup(), key.getElement(), ref value, ref count, searchIntoSub);
         }
 
         /// <summary>

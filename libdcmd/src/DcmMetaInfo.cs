@@ -8,7 +8,7 @@ namespace libdcmd
     /// </summary>
     public class DcmMetaInfo : DcmItem
     {
-        #region Min-Imports
+        #region DLL imports
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
         private static extern IntPtr dcmMetaInfo();
 

@@ -52,10 +52,7 @@ namespace libdcmd
         }
         public DcmTag getTag()
         {
-            UInt16 g = getGTag();
-            UInt16 e = getETag();
-
-            return new DcmTag(g, e);
+            return new DcmTag(getGTag(), getETag());
         }
         public UInt32 getVM()
         {

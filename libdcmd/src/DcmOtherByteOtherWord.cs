@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Runtime.InteropServices;
 
 #pragma warning disable 1591 // no documntaion in extern code
@@ -67,14 +66,13 @@ namespace libdcmd
             {
                 uint len_field = getLengthField();
                 value = new UInt16[len_field/2];
-                Marshal.Copy(val, (Int16[])value.Cast<Int16>(), 0, value.Length);
+                Marshal.Copy(val, (Int16[])(object)value, 0, value.Length);
             }
             return result;
         }
 
         public virtual bool putUint8Array(byte[] value, uint numBytes) {
-            bool result = dcmOtherByteOtherWord_putUint8Array(this, value, numBytes);
-            return result;
+            return dcmOtherByteOtherWord_putUint8Array(this, value, numBytes);
         }
     }
 }

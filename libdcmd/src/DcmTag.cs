@@ -134,8 +134,7 @@ namespace libdcmd
 
         public DcmTagKey getXTag()
         {
-            DcmTagKey tagkey = new DcmTagKey(getGroup(), getElement());
-            return tagkey;
+            return new DcmTagKey(getGroup(), getElement());
         }
 
         public String getTagName()

@@ -5,7 +5,7 @@ namespace libdcmd
 {
     public class Dicom
     {
-        public const uint DCM_EndOfListIndex = 4294967295u;
+        public const uint DCM_EndOfListIndex = uint.MaxValue;
 
         [DllImport("libdcmda.dll", CharSet = CharSet.Ansi)]
         static extern OFStatus dcmGetStatus();
