@@ -59,8 +59,7 @@ namespace DicmDump
                 }
                 if (m_level > 0 && !string.IsNullOrEmpty(description))
                 {
-                    string hyphen = "";
-                    description = hyphen.PadLeft(m_level, '-') + description;
+                    description = new string('-', m_level) + description;
                 }
                 return description;
             }
