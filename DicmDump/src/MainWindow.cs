@@ -61,7 +61,7 @@ namespace DicmDump
 
 			// プレイ再生タイマ初期化
 			m_timerCinePlay = new DispatcherTimer();
-			m_timerCinePlay.Tick += new EventHandler(m_timer_Tick);
+			m_timerCinePlay.Tick += new EventHandler(m_timerCinePlay_Tick);
 
 			// ダンプ表示タイマ初期化
 			m_timerDispDump = new DispatcherTimer();
@@ -665,7 +665,7 @@ namespace DicmDump
 		/// </summary>
 		/// <param name="sender"></param>
 		/// <param name="e"></param>
-		private void m_timer_Tick(object sender, EventArgs e)
+		private void m_timerCinePlay_Tick(object sender, EventArgs e)
 		{
 			if (slider1.Value < slider1.Maximum)
 			{
